@@ -80,7 +80,7 @@ namespace Ixvotor.Core.Common
             // zero padding.
             bool complement0 = false;
             bool ShowDigitSeparator = false;
-            string strFieldPrecision = "0";
+            string strFieldPrecision = null;
             char nativeFormat = '\0';
 
             if (m.Groups[2] != null && m.Groups[2].Value.Length > 0)
@@ -135,9 +135,9 @@ namespace Ixvotor.Core.Common
                 nativeFormat = m.Groups[6].Value[0];
             }
 
-            // With no precision given, or an explicit ".0", the precision becomes 6, the printf
-            // default. For example, "%.0f" of 2.5 therefore prints 2.500000 and not 3.
-            if (strFieldPrecision == "0" && nativeFormat != 's' && nativeFormat != 'c' && char.ToUpper(nativeFormat) != 'X' && nativeFormat != 'o')
+            // With no precision given, the precision becomes 6, the printf default; an explicit
+            // ".0" stays, so "%.0f" of 3.7 prints 4.
+            if (strFieldPrecision == null && nativeFormat != 's' && nativeFormat != 'c' && char.ToUpper(nativeFormat) != 'X' && nativeFormat != 'o')
             {
                 // make sure element is enough , but no worry about overflow number of precisions
                 strFieldPrecision = "6";
@@ -218,7 +218,7 @@ namespace Ixvotor.Core.Common
 
             bool complement0 = false;
             bool ShowDigitSeparator = false;
-            string strFieldPrecision = "0";
+            string strFieldPrecision = null;
             char nativeFormat = '\0';
 
             if (m.Groups[2] != null && m.Groups[2].Value.Length > 0)
@@ -270,7 +270,7 @@ namespace Ixvotor.Core.Common
                 nativeFormat = m.Groups[6].Value[0];
             }
 
-            if (strFieldPrecision == "0" && nativeFormat != 's' && nativeFormat != 'c' && char.ToUpper(nativeFormat) != 'X' && nativeFormat != 'o')
+            if (strFieldPrecision == null && nativeFormat != 's' && nativeFormat != 'c' && char.ToUpper(nativeFormat) != 'X' && nativeFormat != 'o')
             {
                 // make sure element is enough , but no worry about overflow number of precisions
                 strFieldPrecision = "6";
@@ -428,7 +428,7 @@ namespace Ixvotor.Core.Common
 
         /// <summary>
         /// Trailing zeros, and then a dangling '.', are trimmed, so 1.500 with "F3" becomes "1.5".
-        /// A format without decimals also loses integer zeros, for example 100 with "F0" gives "1".
+        /// A result without a decimal point is kept, for example 100 with "F0" gives "100".
         /// NaN and Infinity are returned unchanged.
         /// </summary>
         public static string Format(this float value, string format)
@@ -436,7 +436,8 @@ namespace Ixvotor.Core.Common
             if (float.IsNaN(value) || float.IsInfinity(value))
                 return value.ToString();
 
-            return value.ToString(format).TrimEnd('0').TrimEnd('.');
+            string text = value.ToString(format);
+            return text.Contains('.') ? text.TrimEnd('0').TrimEnd('.') : text;
         }
 
         public static string Format(this double value, string format)
@@ -444,7 +445,8 @@ namespace Ixvotor.Core.Common
             if (double.IsNaN(value) || double.IsInfinity(value))
                 return value.ToString();
 
-            return value.ToString(format).TrimEnd('0').TrimEnd('.');
+            string text = value.ToString(format);
+            return text.Contains('.') ? text.TrimEnd('0').TrimEnd('.') : text;
         }
     }
 }
