@@ -5,44 +5,35 @@ namespace Ixvotor.Core.Common.Tests
 {
     public class RangeTests
     {
-        [Fact]
-        public void RangeIntParsesAndChecksBothEnds()
+        private static void AssertBothEndsIncluded<T>(IRange<T> range, T below, T above)
         {
-            RangeInt range = " [ -1 , 5 ] ";
-            Assert.True(range.IsInRange(-1));
-            Assert.True(range.IsInRange(5));
-            Assert.False(range.IsInRange(-2));
-            Assert.False(range.IsInRange(6));
-            Assert.Equal(new RangeInt { Min = -1, Max = 5 }, range);
-            Assert.NotEqual(RangeInt.Parse("[-1,4]"), range);
-            Assert.Equal("[-1,5]", range.ToString());
+            Assert.True(range.IsInRange(range.Min));
+            Assert.True(range.IsInRange(range.Max));
+            Assert.False(range.IsInRange(below));
+            Assert.False(range.IsInRange(above));
         }
 
         [Fact]
-        public void RangeFloatParsesAndChecksBothEnds()
+        public void RangesParseAndIncludeBothEnds()
         {
-            RangeFloat range = "[-1.5,2.5E+1]";
-            Assert.True(range.IsInRange(-1.5f));
-            Assert.True(range.IsInRange(25f));
-            Assert.False(range.IsInRange(-1.6f));
-            Assert.False(range.IsInRange(25.1f));
-            Assert.False(range.IsInRange(float.NaN));
-            Assert.Equal(new RangeFloat { Min = -1.5f, Max = 25f }, range);
-            Assert.Equal("[-1.5,25]", range.ToString());
-        }
+            RangeInt rangeInt = " [ -1 , 5 ] ";
+            AssertBothEndsIncluded(rangeInt, -2, 6);
+            Assert.Equal(new RangeInt { Min = -1, Max = 5 }, rangeInt);
+            Assert.NotEqual(RangeInt.Parse("[-1,4]"), rangeInt);
+            Assert.Equal("[-1,5]", rangeInt.ToString());
 
-        [Fact]
-        public void RangeDoubleParsesAndChecksBothEnds()
-        {
-            RangeDouble range = "[.5, 1E3]";
-            Assert.True(range.IsInRange(0.5));
-            Assert.True(range.IsInRange(1000));
-            Assert.False(range.IsInRange(0.4));
-            Assert.False(range.IsInRange(1000.1));
-            Assert.False(range.IsInRange(double.NaN));
-            Assert.Equal(new RangeDouble { Min = 0.5, Max = 1000 }, range);
-            Assert.NotEqual(RangeDouble.Parse("[0.5,999]"), range);
-            Assert.Equal("[0.5,1000]", range.ToString());
+            RangeFloat rangeFloat = "[-1.5,2.5E+1]";
+            AssertBothEndsIncluded(rangeFloat, -1.6f, 25.1f);
+            Assert.False(rangeFloat.IsInRange(float.NaN));
+            Assert.Equal(new RangeFloat { Min = -1.5f, Max = 25f }, rangeFloat);
+            Assert.Equal("[-1.5,25]", rangeFloat.ToString());
+
+            RangeDouble rangeDouble = "[.5, 1E3]";
+            AssertBothEndsIncluded(rangeDouble, 0.4, 1000.1);
+            Assert.False(rangeDouble.IsInRange(double.NaN));
+            Assert.Equal(new RangeDouble { Min = 0.5, Max = 1000 }, rangeDouble);
+            Assert.NotEqual(RangeDouble.Parse("[0.5,999]"), rangeDouble);
+            Assert.Equal("[0.5,1000]", rangeDouble.ToString());
         }
 
         [Theory]
