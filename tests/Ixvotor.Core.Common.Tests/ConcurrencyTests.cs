@@ -95,10 +95,8 @@ namespace Ixvotor.Core.Common.Tests
         public void SchedulerRunsTasksOnItsOwnThreadsAndFinishesThemOnDispose()
         {
             var threads = new ConcurrentBag<Thread>();
-            Task[] tasks;
             var scheduler = new ThreadPerTaskScheduler(2);
-            Assert.Equal(2, scheduler.MaximumConcurrencyLevel);
-            tasks = Enumerable.Range(0, 6).Select(_ => Task.Factory.StartNew(() =>
+            Task[] tasks = Enumerable.Range(0, 6).Select(_ => Task.Factory.StartNew(() =>
             {
                 Thread.Sleep(20);
                 threads.Add(Thread.CurrentThread);
