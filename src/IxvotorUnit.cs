@@ -290,9 +290,9 @@ namespace Ixvotor.Core.Common
         {
             var numeric = numericRegex.Match(input).Value;
             var unit = unitRegex.Match(input).Value.ToLower();
-            // The unit is lowercased and must contain the lowercased target as a substring, so for
-            // target "V" the input may be in "V", "mV", "uV" or "nV".
-            if (!double.TryParse(numeric, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double value) || !unit.Contains(target.ToLower()))
+            // The unit is lowercased and the target must have a converter for it, so for target
+            // "mV" the input may be in "V", "mV", "uV" or "nV".
+            if (!double.TryParse(numeric, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double value) || !IsSupport(unit, target))
                 throw new ArgumentException("Invalid numeric value in input: " + input + " targetUnit=" + target);
             // The lowercased unit is passed on as source; the case-insensitive maps still find its
             // converter.

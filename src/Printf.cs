@@ -428,7 +428,8 @@ namespace Ixvotor.Core.Common
 
         /// <summary>
         /// Trailing zeros, and then a dangling '.', are trimmed, so 1.500 with "F3" becomes "1.5".
-        /// A result without a decimal point is kept, for example 100 with "F0" gives "100".
+        /// A result without a decimal point, or with an exponent, is kept, for example 100 with
+        /// "F0" gives "100".
         /// NaN and Infinity are returned unchanged.
         /// </summary>
         public static string Format(this float value, string format)
@@ -437,7 +438,7 @@ namespace Ixvotor.Core.Common
                 return value.ToString();
 
             string text = value.ToString(format);
-            return text.Contains('.') ? text.TrimEnd('0').TrimEnd('.') : text;
+            return text.Contains('.') && text.IndexOfAny(new[] { 'E', 'e' }) < 0 ? text.TrimEnd('0').TrimEnd('.') : text;
         }
 
         public static string Format(this double value, string format)
@@ -446,7 +447,7 @@ namespace Ixvotor.Core.Common
                 return value.ToString();
 
             string text = value.ToString(format);
-            return text.Contains('.') ? text.TrimEnd('0').TrimEnd('.') : text;
+            return text.Contains('.') && text.IndexOfAny(new[] { 'E', 'e' }) < 0 ? text.TrimEnd('0').TrimEnd('.') : text;
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace Ixvotor.Core.Common
@@ -47,7 +48,7 @@ namespace Ixvotor.Core.Common
 
         public override string ToString()
         {
-            return string.Format("[{0},{1}]", this.Min, this.Max);
+            return string.Format(CultureInfo.InvariantCulture, "[{0},{1}]", this.Min, this.Max);
         }
 
         public static implicit operator RangeDouble(string value)
@@ -67,15 +68,14 @@ namespace Ixvotor.Core.Common
                 throw new FormatException("Invalid text: " + text);
 
             // Trim removes only the leading '[' and trailing ']'. The regex has already ensured
-            // there is exactly one comma, so there are two parts. double.Parse uses the current
-            // culture, so a culture with a comma decimal separator would read these parts
-            // differently.
+            // there is exactly one comma, so there are two parts. The parts are read with the
+            // invariant culture, whose decimal separator is '.', whatever the current culture.
             string[] texts = text.Trim().Trim(new char[] { '[', ']' }).Split(new char[] { ',' });
 
             return new RangeDouble
             {
-                Min = double.Parse(texts[0]),
-                Max = double.Parse(texts[1]),
+                Min = double.Parse(texts[0], CultureInfo.InvariantCulture),
+                Max = double.Parse(texts[1], CultureInfo.InvariantCulture),
             };
         }
     }

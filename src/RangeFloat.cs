@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace Ixvotor.Core.Common
@@ -45,7 +46,7 @@ namespace Ixvotor.Core.Common
 
         public override string ToString()
         {
-            return string.Format("[{0},{1}]", this.Min, this.Max);
+            return string.Format(CultureInfo.InvariantCulture, "[{0},{1}]", this.Min, this.Max);
         }
 
         public static implicit operator RangeFloat(string value)
@@ -61,13 +62,14 @@ namespace Ixvotor.Core.Common
             if (!Regex.IsMatch(Regex.Replace(text, @"\s", ""), @"^\[[-+]?(\d*\.)?\d+(E[\+|\-|\d]\d*)?,[-+]?(\d*\.)?\d+(E[\+|\-|\d]\d*)?\]$"))
                 throw new FormatException("Invalid text: " + text);
 
-            // The regex ensures one comma and two parts. float.Parse uses the current culture.
+            // The regex ensures one comma and two parts. float.Parse reads them in the invariant
+            // culture.
             string[] texts = text.Trim().Trim(new char[] { '[', ']' }).Split(new char[] { ',' });
 
             return new RangeFloat
             {
-                Min = float.Parse(texts[0]),
-                Max = float.Parse(texts[1]),
+                Min = float.Parse(texts[0], CultureInfo.InvariantCulture),
+                Max = float.Parse(texts[1], CultureInfo.InvariantCulture),
             };
         }
     }

@@ -75,9 +75,9 @@ namespace Ixvotor.Core.Common
         public static byte[] ReadBytes(this Stream stream, int length)
         {
             byte[] bytes = new byte[length];
-            // Stream.Read may return fewer bytes than requested, and the count is ignored. At end
-            // of stream the tail of the buffer stays zero.
-            stream.Read(bytes, 0, length);
+            // Reads until all bytes arrive; the end of the stream before that throws
+            // EndOfStreamException.
+            stream.ReadExactly(bytes, 0, length);
             return bytes;
         }
 

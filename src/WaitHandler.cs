@@ -79,9 +79,9 @@ namespace Ixvotor.Core.Common
             {
                 _action = action;
 
-                // Waits up to 4 minutes; the bool result of the timed wait is ignored, so a
-                // timeout returns as if the phase had completed.
-                _barrier.SignalAndWait((int)TimeSpan.FromMinutes(4).TotalMilliseconds);
+                // Waits up to 4 minutes; a timeout throws, since the phase did not complete.
+                if (!_barrier.SignalAndWait((int)TimeSpan.FromMinutes(4).TotalMilliseconds))
+                    throw new TimeoutException("Sync timeout, Phase: " + phaseName);
             }
         }
 

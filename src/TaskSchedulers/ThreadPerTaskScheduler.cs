@@ -43,10 +43,10 @@ namespace Ixvotor.Core.Common.TaskSchedulers
                     new ArgumentOutOfRangeException("concurrencyLevel");
 
             m_schedulerThread = new ThreadLocal<bool>();
-            // The collection is bounded by the thread count, so QueueTask blocks when that many
-            // tasks are already waiting.
+            // The collection is unbounded, so QueueTask never blocks, even on a busy worker
+            // thread that queues tasks itself.
             _tasks = new BlockingCollection<Task>(
-                new ConcurrentBag<Task>(), numberOfThreads);
+                new ConcurrentBag<Task>());
 
 
             // 建立並啟動執行緒
@@ -88,7 +88,9 @@ namespace Ixvotor.Core.Common.TaskSchedulers
         protected override void QueueTask(Task task)
         {
             // 將工作推入 blocking collection 中
-            if (_disposed == false && task.IsCompleted == false)
+            if (_disposed)
+                throw new ObjectDisposedException(nameof(ThreadPerTaskScheduler));
+            if (task.IsCompleted == false)
                 _tasks.Add(task);
         }
 

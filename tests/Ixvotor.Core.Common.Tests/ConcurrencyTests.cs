@@ -107,5 +107,19 @@ namespace Ixvotor.Core.Common.Tests
             Assert.All(threads, t => Assert.StartsWith("TPT_", t.Name));
             Assert.All(threads, t => Assert.False(t.IsAlive));
         }
+
+        [Fact]
+        public void SchedulerTaskQueuesMoreTasksThanThreadsWithoutBlocking()
+        {
+            var scheduler = new ThreadPerTaskScheduler(1);
+            // A task on the only worker queues three more; none may run before it returns.
+            Task<int> outer = Task.Factory.StartNew(() => Enumerable.Range(0, 3)
+                .Select(i => Task.Factory.StartNew(() => i)).Count(),
+                CancellationToken.None, TaskCreationOptions.None, scheduler);
+
+            Assert.True(outer.Wait(5000));
+            Assert.Equal(3, outer.Result);
+            scheduler.Dispose();
+        }
     }
 }

@@ -68,6 +68,7 @@ namespace Ixvotor.Core.Common.Tests
                 Assert.Equal(-2.25, stream.ReadDouble());
                 Assert.Equal("µV text", stream.ReadText(Encoding.UTF8));
                 Assert.Equal(new byte[] { 7, 8 }, stream.ReadBytes());
+                Assert.Throws<EndOfStreamException>(() => stream.ReadInt32());
             }
         }
 

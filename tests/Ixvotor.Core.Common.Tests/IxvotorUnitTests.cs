@@ -39,11 +39,12 @@ namespace Ixvotor.Core.Common.Tests
         {
             Assert.Equal(-1.5, IxvotorUnit.Convert("-1.5e3mV", IxvotorUnit.V), 9);
             Assert.Equal(0.25, IxvotorUnit.Convert("250 MS", IxvotorUnit.s), 9);
+            Assert.Equal(5000, IxvotorUnit.Convert("5 V", IxvotorUnit.mV), 9);
         }
 
         [Theory]
         [InlineData("abc V")]
-        [InlineData("5 V")]
+        [InlineData("5 mA")]
         [InlineData("5mV.")]
         public void TextWithoutANumberOrTheTargetUnitThrows(string input)
         {

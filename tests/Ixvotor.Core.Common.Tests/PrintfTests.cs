@@ -50,6 +50,7 @@ namespace Ixvotor.Core.Common.Tests
             Assert.Equal("100", Printf.Format(100.0, "F0"));
             Assert.Equal("1000", Printf.Format(1000f, "F0"));
             Assert.Equal("2.5", 2.5f.Format("F3"));
+            Assert.Equal("1.000000E+010", 1E10.Format("E6"));
             Assert.Equal(double.NaN.ToString(), double.NaN.Format("F2"));
             Assert.Equal(float.PositiveInfinity.ToString(), float.PositiveInfinity.Format("F2"));
         }

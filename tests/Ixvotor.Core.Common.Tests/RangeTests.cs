@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Xunit;
 
 namespace Ixvotor.Core.Common.Tests
@@ -34,6 +35,25 @@ namespace Ixvotor.Core.Common.Tests
             Assert.Equal(new RangeDouble { Min = 0.5, Max = 1000 }, rangeDouble);
             Assert.NotEqual(RangeDouble.Parse("[0.5,999]"), rangeDouble);
             Assert.Equal("[0.5,1000]", rangeDouble.ToString());
+        }
+
+        [Fact]
+        public void RangesReadAndWriteADecimalPointInAnyCulture()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo.CurrentCulture = comma;
+            try
+            {
+                Assert.Equal(new RangeFloat { Min = -1.5f, Max = 2.5f }, RangeFloat.Parse("[-1.5,2.5]"));
+                Assert.Equal("[0.5,2.5]", RangeDouble.Parse("[0.5,2.5]").ToString());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Theory]
