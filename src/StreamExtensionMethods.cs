@@ -57,11 +57,11 @@ namespace Ixvotor.Core.Common
             return BitConverter.ToSingle(s, 0);
         }
 
-        private const int DOUBLE_FIELD_OFFSET = 8;
+        private const int DOUBLE_FIELD_LENGTH = 8;
         public static double ReadDouble(this Stream stream)
         {
             // A double takes eight bytes.
-            byte[] d = stream.ReadBytes(DOUBLE_FIELD_OFFSET);
+            byte[] d = stream.ReadBytes(DOUBLE_FIELD_LENGTH);
             return BitConverter.ToDouble(d, 0);
         }
 
@@ -142,17 +142,17 @@ namespace Ixvotor.Core.Common
         public static void WriteDouble(this Stream stream, double value)
         {
             byte[] d = BitConverter.GetBytes(value);
-            stream.Write(d, 0, DOUBLE_FIELD_OFFSET);
+            stream.Write(d, 0, DOUBLE_FIELD_LENGTH);
         }
 
         public static void WriteText(this Stream stream, String value, Encoding encoding)
         {
             // The same encoding must be used in ReadText. The byte count, not the character count,
             // is written.
-            byte[] utf8Data = encoding.GetBytes(value);
-            int length = utf8Data.Length;
+            byte[] bytes = encoding.GetBytes(value);
+            int length = bytes.Length;
             stream.WriteInt32(length);
-            stream.Write(utf8Data, 0, utf8Data.Length);
+            stream.Write(bytes, 0, bytes.Length);
         }
 
     }
