@@ -28,8 +28,8 @@ namespace Ixvotor.Core.Common
             bool isEqual = false;
             if (obj is RangeDouble)
             {
-                RangeDouble objInt = (RangeDouble)obj;
-                if(this.Min == objInt.Min && this.Max == objInt.Max)
+                RangeDouble objDouble = (RangeDouble)obj;
+                if(this.Min == objDouble.Min && this.Max == objDouble.Max)
                 {
                     isEqual = true;
                 }

@@ -28,8 +28,8 @@ namespace Ixvotor.Core.Common
             bool isEqual = false;
             if (obj is RangeFloat)
             {
-                RangeFloat objInt = (RangeFloat)obj;
-                if (this.Min == objInt.Min && this.Max == objInt.Max)
+                RangeFloat objFloat = (RangeFloat)obj;
+                if (this.Min == objFloat.Min && this.Max == objFloat.Max)
                 {
                     isEqual = true;
                 }
