@@ -7,10 +7,10 @@ namespace Ixvotor.Core.Common
         /// <summary>
         /// get List of String between 'startstr' and 'endstr'
         /// </summary>      
-        /// <param name="sourse">sourse</param>
+        /// <param name="source">source string</param>
         /// <param name="startstr">head tag</param>
         /// <param name="endstr">end tag</param>
-        public static IList<string> GetItemsBetween(string sourse, string startstr, string endstr)
+        public static IList<string> GetItemsBetween(string source, string startstr, string endstr)
         {
             List<string> matchvalue = new List<string>();
             // startstr and endstr are inserted as regex patterns, not literals, so characters such
@@ -18,8 +18,8 @@ namespace Ixvotor.Core.Common
             // next end marker, and lookarounds leave the markers themselves out of the results.
             Regex rg = new Regex("(?<=(" + startstr + "))[.\\s\\S]*?(?=(" + endstr + "))", RegexOptions.Multiline | RegexOptions.Singleline);
             // A null source throws. No matches gives an empty list.
-            var matchs = rg.Matches(sourse);
-            foreach (Match match in matchs)
+            var matches = rg.Matches(source);
+            foreach (Match match in matches)
             {
                 matchvalue.Add(match.Value);
             }
@@ -29,16 +29,15 @@ namespace Ixvotor.Core.Common
         /// <summary>
         /// get String between 'startstr' and 'endstr'
         /// </summary>      
-        /// <param name="sourse">source string</param>
+        /// <param name="source">source string</param>
         /// <param name="startstr">head tag</param>
         /// <param name="endstr">end tag</param>
-        public static string GetItemBetween(string sourse, string startstr, string endstr)
+        public static string GetItemBetween(string source, string startstr, string endstr)
         {
-            List<string> matchvalue = new List<string>();
             // This is the same pattern as GetItemsBetween, but only the first match is taken. It
             // returns the empty string when nothing matches.
             Regex rg = new Regex("(?<=(" + startstr + "))[.\\s\\S]*?(?=(" + endstr + "))", RegexOptions.Multiline | RegexOptions.Singleline);
-            var match = rg.Match(sourse);
+            var match = rg.Match(source);
             return match.Value;
         }
 
