@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -186,8 +185,7 @@ namespace Ixvotor.Core.Common
         /// </summary>
         static IxvotorUnit()
         {
-            Type type = typeof(IxvotorUnit);
-            foreach (FieldInfo item in type.GetFields())
+            foreach (FieldInfo item in typeof(IxvotorUnit).GetFields())
             {
                 UnitPropertyAttribute property = item.GetCustomAttribute<UnitPropertyAttribute>();
                 IEnumerable<UnitConverterAttribute> converters = item.GetCustomAttributes<UnitConverterAttribute>();
@@ -225,7 +223,7 @@ namespace Ixvotor.Core.Common
         /// </summary>
         public static bool IsSupport(string source, string target)
         {
-            if (_UnitConvertMapByNameDictionary.TryGetValue(target, out var map) && map.TryGetConverter(source, out var t))
+            if (_UnitConvertMapByNameDictionary.TryGetValue(target, out var map) && map.TryGetConverter(source, out _))
                 return true;
             return false;
         }
