@@ -26,22 +26,22 @@ namespace Ixvotor.Core.Common
             if (!File.Exists(xmlPath))
                 throw new FileNotFoundException("Cannot find xml file.", xmlPath);
 
-            XmlSerializer _xmlSerializer = null;
+            XmlSerializer xmlSerializer;
 
             string key = typeof(T).FullName + "_" + rootName;
-            if (!_xmlSerializerObjs.TryGetValue(key, out _xmlSerializer))
+            if (!_xmlSerializerObjs.TryGetValue(key, out xmlSerializer))
             {
-                _xmlSerializer = new XmlSerializer(typeof(List<T>), new XmlRootAttribute(rootName));
+                xmlSerializer = new XmlSerializer(typeof(List<T>), new XmlRootAttribute(rootName));
                 // If two threads both build a serializer, TryAdd keeps the first and the second
                 // thread still uses its own copy for this read.
-                _xmlSerializerObjs.TryAdd(key, _xmlSerializer);
+                _xmlSerializerObjs.TryAdd(key, xmlSerializer);
             }
 
             try
             {
                 using (StreamReader reader = new StreamReader(xmlPath))
                 {
-                    List<T> list = _xmlSerializer.Deserialize(reader) as List<T>;
+                    List<T> list = xmlSerializer.Deserialize(reader) as List<T>;
                     reader.Close();
                     return list;
                 }
